@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Button = UnityEngine.UI.Button;
+
+public class Read : MonoBehaviour
+{
+    // Start is called before the first frame update
+    public GameObject Text; //隐私政策
+    public GameObject Text2; //用户协议
+    void Start()
+    {
+        Button prd = Text.GetComponent<Button>();
+        Button uph = Text2.GetComponent<Button>();
+        prd.onClick.AddListener((() =>
+        {
+            PlayerPrefs.SetInt("c",1);
+            SceneManager.LoadScene("协议场景");
+        }));
+        uph.onClick.AddListener((() =>
+        {
+            PlayerPrefs.SetInt("c",0);
+            SceneManager.LoadScene("协议场景");
+        }));
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
