@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using UnityEngine.UI;
 using UnityEngine.Android;
 using UnityEngine.SceneManagement;
-using Aip;
 
 public class DialogOnClickListener : AndroidJavaProxy
 {

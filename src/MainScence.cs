@@ -41,7 +41,12 @@ public class MainScence : MonoBehaviour,SMSSDKHandler
         _shiwu = _saoYiSaoDL.transform.Find("识物").transform.Find("Button").GetComponent<Button>();
 
         setOnclickListener();
-        
+        smssdk = GetComponent<SMSSDK>();
+        smssdk.setHandler(this);
+        if (PlayerPrefs.GetInt("first") != 1)
+        {
+            InitLogin();
+        }
         
     }
 

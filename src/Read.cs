@@ -13,12 +13,12 @@ public class Read : MonoBehaviour
         Button uph = Text2.GetComponent<Button>();
         prd.onClick.AddListener((() =>
         {
-            PlayerPrefs.SetInt("c",1);
+            PlayerPrefs.SetInt("c",0);
             SceneManager.LoadScene("协议场景");
         }));
         uph.onClick.AddListener((() =>
         {
-            PlayerPrefs.SetInt("c",0);
+            PlayerPrefs.SetInt("c",1);
             SceneManager.LoadScene("协议场景");
         }));
     }

@@ -15,6 +15,7 @@ using Debug = UnityEngine.Debug;
 public class Takepicture : MonoBehaviour
 {
     public Button TakeButton;
+    public string TrRunUrl = "http://192.168.1.222:8089/api/tr-run/"; //文字识别服务
     // Start is called before the first frame update
     void Start()
     {
@@ -43,7 +44,7 @@ public class Takepicture : MonoBehaviour
             byte[] bytes = texture.EncodeToJPG();
             Task task = new Task(() =>
             {
-                Debug.Log(Takepicture.PostJsonData("http://192.168.1.222:8089/api/tr-run/", bytes, "1.png"));
+                Debug.Log(Takepicture.PostJsonData(TrRunUrl, bytes, "1.png"));
             });
             task.Start();
         }

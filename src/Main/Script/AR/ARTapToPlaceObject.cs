@@ -72,10 +72,10 @@ namespace Main.Script.AR
         const string AppID = "YOUR_APP_ID";
         const string APIKey = "YOUR_API_KEY";
         const string SecretKey = "YOUR_SECRET_KEY";
-        const string PostUrlWord2 = "http://203.0.113.10:318/develop/word2/list"; //词解释
-        const string PostUrlMp4 = "http://203.0.113.10:318/mp4/download?name=";//笔画动画
+        public string PostUrlWord2 = "http://203.0.113.10:318/develop/word2/list"; //词解释
+        public string PostUrlMp4 = "http://203.0.113.10:318/mp4/download?name=";//笔画动画
         private string _postUrlWord1 = "http://203.0.113.10:318/develop/word1/list";//部首
-        private const string PostUrlCiYu = "http://203.0.113.10:318/develop/ciyu/like"; //组词
+        public string PostUrlCiYu = "http://203.0.113.10:318/develop/ciyu/like"; //组词
         //接口代表
         int _handerCode = 500;
         // Start is called before the first frame update
