@@ -129,6 +129,7 @@ namespace com.example.myandroidsdk
         // Speaks the text to a WAV file with espeak-ng, then hands it over in the fields the app polls.
         public void getAudioData(string text, int id) => Task.Run(() =>
         {
+            Debug.Log("[speech] " + text);
             var file = Path.GetTempFileName();
             var speak = Process.Start(new ProcessStartInfo("espeak-ng") { ArgumentList = { "-v", "cmn", "-w", file, text }, RedirectStandardError = true });
             speak.WaitForExit();
