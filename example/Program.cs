@@ -53,7 +53,7 @@ public static class Host
                 case "tap": Engine.Tap(int.Parse(arg)); break;
                 case "wait": Engine.Wait(float.Parse(arg)); break;
                 case "show": Show(arg); break;
-                default: Console.WriteLine("commands: scene NAME, click PATH, type PATH TEXT, call PATH Component.Method, camera FILE, tap N, wait SECONDS, show [PATH], quit"); break;
+                default: Console.WriteLine("commands: scene NAME, click PATH, type PATH TEXT, call PATH Component.Method, camera [FILE], tap N, wait SECONDS, show [PATH], quit"); break;
             }
         }
         catch (Exception e)

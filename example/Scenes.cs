@@ -43,7 +43,7 @@ public static class Scenes
 
     static GameObject ArCamera()
     {
-        var camera = Ui<Camera>("AR Camera");
+        var camera = Ui<Camera>("ARCamera");
         camera.transform.rotation = Quaternion.LookRotation(new Vector3(0.3f, -0.4f, 1));
         return camera;
     }
@@ -144,7 +144,7 @@ public static class Scenes
         Ui<VTextInterface>("模型Ui", panel);
         Ui<RectTransform>("截图", Obj("Canvas", camera)).GetComponent<RectTransform>().rect = new Rect(140, 160, 1000, 400);
 
-        var place = Obj("AR Session Origin").AddComponent<ARTapToPlaceObject>();
+        var place = Obj("ARSessionOrigin").AddComponent<ARTapToPlaceObject>();
         place._PingMuUi = ui;
         place.PostUrlWord2 = Host.Server + "/develop/word2/list";
         place.PostUrlMp4 = Host.Server + "/mp4/download?name=";
@@ -154,7 +154,7 @@ public static class Scenes
     static void Photo()
     {
         ArCamera();
-        var origin = Ui<ARSessionOrigin>("AR Session Origin");
+        var origin = Ui<ARSessionOrigin>("ARSessionOrigin");
         origin.AddComponent<ARRaycastManager>();
         var canvas = Obj("Canvas");
         var take = canvas.AddComponent<Takepicture>();

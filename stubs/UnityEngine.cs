@@ -291,6 +291,8 @@ namespace UnityEngine
         // What the camera sees fills the screen (nearest pixel); with no picture the screen is blank.
         public static void CameraPicture(string file)
         {
+            screen = null;
+            if (file == "") return;
             var img = ImageResult.FromMemory(File.ReadAllBytes(file), StbImageSharp.ColorComponents.RedGreenBlue);
             int w = Screen.width, h = Screen.height;
             screen = new byte[w * h * 3];
