@@ -21,7 +21,6 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) =>
             ReferenceEquals(a, b) || (a is null || a.destroyed) && (b is null || b.destroyed);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public override string ToString() => name;
 
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation)
         {
@@ -564,9 +563,9 @@ namespace UnityEngine
         readonly object target;
 
         // The C# stand-in of the Java class of that full name.
-        public AndroidJavaObject(string className, params object[] args) =>
+        public AndroidJavaObject(string className) =>
             target = Activator.CreateInstance(AppDomain.CurrentDomain.GetAssemblies()
-                .Select(a => a.GetType(className)).First(t => t != null), args);
+                .Select(a => a.GetType(className)).First(t => t != null));
 
         public void Call(string methodName, params object[] args) => target.GetType().GetMethod(methodName).Invoke(target, args);
         public T Get<T>(string fieldName) => (T)target.GetType().GetField(fieldName).GetValue(target);

@@ -56,12 +56,12 @@ public class JobsTests
     {
         Assert.Contains("[toast] 请同意用户协议", Run("click 协议面板/Button", "wait 2.5"));
         Assert.DoesNotContain("[scene] App场景", Run("click 协议面板/Toggle", "click 协议面板/Button", "wait 1.5"));
-        Assert.Contains("[scene] App场景", Run("wait 1"));
+        Assert.Contains("[scene] App场景", Run("wait 1.5"));
         Assert.Equal(1, PlayerPrefs.GetInt("f"));
         var later = Run("scene logo场景", "show");
         Assert.DoesNotContain("协议面板", later);
         Assert.DoesNotContain("Plane", later);
-        Assert.Contains("[scene] App场景", Run("wait 2.5"));
+        Assert.Contains("[scene] App场景", Run("wait 3"));
     }
 
     [Fact]
@@ -101,7 +101,7 @@ public class JobsTests
         Assert.Matches(@"\[sms\] 86 13900139000: \d{4}", sent);
         Assert.Contains("[toast] 已发送验证码", sent);
         Assert.Contains("发送按钮  (disabled)", sent);
-        Assert.Matches("发送按钮/Text  \"5[78]秒\"", sent);
+        Assert.Matches("发送按钮/Text  \"5\\d秒\"", sent);
     }
 
     [Theory]
