@@ -251,8 +251,8 @@ namespace UnityEngine
             g.transform.children.ForEach(c => Mark(c.gameObject));
         }
 
-        // Copies the hierarchy and its components' field values; references inside it point at the copies,
-        // and events start with no listeners, as in Unity.
+        // Copies the hierarchy and its components' field values (a script's public ones, as Unity serializes);
+        // references inside it point at the copies, and events start with no listeners, as in Unity.
         internal static GameObject Copy(GameObject original, Transform parent)
         {
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
@@ -263,6 +263,7 @@ namespace UnityEngine
                 for (var t = from.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
+                        if (!f.IsPublic && from is MonoBehaviour) continue;
                         var v = f.GetValue(from);
                         f.SetValue(to, v is Events.UnityEventBase ? Activator.CreateInstance(f.FieldType)
                             : v != null && map.TryGetValue(v, out var mapped) ? mapped : v);
