@@ -44,11 +44,11 @@ public class JobsTests
         Until("Content/6", "show 平面Ui");
     }
 
-    void Explained()
+    // The first character tapped, until its explanation is spoken; gives what that printed.
+    string Explained()
     {
         Scanned();
-        Run("click 平面Ui/选字Ui(Clone)/ScrollView/Content/1");
-        Until("[audio]");
+        return Run("click 平面Ui/选字Ui(Clone)/ScrollView/Content/1") + Until("[audio]");
     }
 
     [Fact]
@@ -166,8 +166,7 @@ public class JobsTests
     [Fact]
     public void TappedCharacterIsExplainedAndSpoken()
     {
-        Scanned();
-        var spoken = Run("click 平面Ui/选字Ui(Clone)/ScrollView/Content/1") + Until("[audio]");
+        var spoken = Explained();
         var panel = Run("show");
         Assert.Contains("3dUi(Clone)/模型Ui  3-D text: 大", panel);
         Assert.Contains("/mp4/download?name=5927.mp4", panel);
