@@ -32,6 +32,9 @@ namespace UnityEngine
         public static GameObject Instantiate(GameObject original, Transform parent, bool worldPositionStays = false) =>
             Engine.Copy(original, parent);
 
+        // Unity destroys at the end of the frame; here at once.
+        public static void Destroy(Object obj) => DestroyImmediate(obj);
+
         public static void DestroyImmediate(Object obj)
         {
             if (obj is not GameObject go) return;

@@ -132,6 +132,11 @@ public class JobsTests
         Run("click 平面Ui/选字Ui(Clone)/关闭", "camera", "click 平面Ui/识别按钮");
         Assert.Contains("[toast] 未识别到结果", Until("[toast]"));
         Assert.Contains("平面Ui/识别按钮", Run("show 平面Ui"));
+        // A first line with no Chinese characters still lets the later lines' characters through.
+        Run("camera latin.png", "click 平面Ui/识别按钮");
+        list = Until("Content/3", "show 平面Ui");
+        Assert.DoesNotContain("[toast]", list);
+        Assert.Contains("Content/3/Text1  \"人\"", list);
         Assert.Contains("[scene] App场景", Run("click 平面Ui/退出"));
     }
 
@@ -146,6 +151,17 @@ public class JobsTests
         for (var i = 0; i < 60 && Regex.Matches(replies, "words_result_num").Count < 2; i++) replies += Run("wait 0.5");
         replies += Run("wait 0.2", "show 平面Ui");
         Assert.False(replies.Contains("[toast] 未识别到结果") && replies.Contains("Content/1"));
+
+        // A call that fails (the network is down) counts as answered too: the scan controls come back and
+        // the next scan's reply is kept.
+        var server = Host.Server;
+        Host.Server = "http://127.0.0.1:9";
+        var failed = Run("scene 扫描场景", "camera chars.png", "click 平面Ui/识别按钮") + Until("[toast]");
+        Host.Server = server;
+        Assert.Contains("[toast] 未识别到结果", failed);
+        Assert.Contains("平面Ui/识别按钮", Run("show 平面Ui"));
+        Run("click 平面Ui/识别按钮");
+        Assert.Contains("Content/6", Until("Content/6", "show 平面Ui"));
     }
 
     [Fact]

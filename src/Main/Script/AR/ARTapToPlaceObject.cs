@@ -551,6 +551,7 @@ namespace Main.Script.AR
                 screenTexture.Apply();
                 _tiShiKuang.gameObject.SetActive(true);
                 byte[] dataBytes = screenTexture.EncodeToJPG();
+                Destroy(screenTexture);
                 // The upload runs off the main thread so the network call to the OCR service does
                 // not stall rendering.
                 Task _task = new Task(() => { UpPicture(dataBytes); });
@@ -563,10 +564,10 @@ namespace Main.Script.AR
         /// <param name="texture2D"></param>
         private void UpPicture(byte[] texture2D)
         {
+            JObject _jo = null;
             try
             {
                 Debug.Log("上传中");
-                JObject _jo;
                 Dictionary<string, object> options = new Dictionary<string, object>() { { "recognize_granularity", "small" } };
                 // This runs on a worker Task, not the Unity main thread. It only sets fields
                 // (_resultSize, _textDataObjs, _showbool) that Update reads on the next frames to
@@ -579,15 +580,6 @@ namespace Main.Script.AR
                 if (_sendTextCount!=0)
                 {
                     return;
-                }
-                // A non-zero _resultSize is the signal that makes AddTextBox build the character
-                // panel in Update.
-                _resultSize = int.Parse(_jo["words_result_num"].ToString());
-                if (_resultSize == 0)
-                {
-                    // The toast and the button reset are done by Update when it sees _showbool,
-                    // since this method is not on the main thread.
-                    _showbool = true;
                 }
                  _textDataObjs.Clear();
                 foreach (var _jToken in _jo["words_result"])
@@ -608,17 +600,35 @@ namespace Main.Script.AR
                     // Duplicate characters are removed, keeping the first occurrence in reading
                     // order.
                     _textDataObjs = _textDataObjs.GroupBy(o => o.Words).Select(o => o.First()).ToList();
-                    //自动恢复
-                    if (_textDataObjs.Count==0)
-                    {
-                        _resultSize = 0;
-                        _showbool = true;
-                    }
                 } 
+                // A non-zero _resultSize is the signal that makes AddTextBox build the character
+                // panel in Update, so it is set once the list is filled.
+                _resultSize = int.Parse(_jo["words_result_num"].ToString());
+                if (_resultSize == 0)
+                {
+                    // The toast and the button reset are done by Update when it sees _showbool,
+                    // since this method is not on the main thread.
+                    _showbool = true;
+                }
+                //自动恢复
+                if (_textDataObjs.Count==0)
+                {
+                    _resultSize = 0;
+                    _showbool = true;
+                }
             }
             catch (Exception e)
             {
                 Debug.Log(e);
+                // A failed call is answered too: the counter goes down (once) and the scan controls come back.
+                if (_jo == null)
+                {
+                    _sendTextCount--;
+                }
+                if (_sendTextCount == 0)
+                {
+                    _showbool = true;
+                }
                 throw;
             }
         }
