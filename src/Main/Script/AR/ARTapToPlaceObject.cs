@@ -125,6 +125,7 @@ namespace Main.Script.AR
             _backText.onClick.AddListener((() =>
             {
                 _Source.Stop();
+                _soundDisabled = true;
                 _soureUi.SetActive(false);
 
                 if (_inJieShiUi != null)
@@ -236,6 +237,10 @@ namespace Main.Script.AR
                 //语音部分
                 GETAudioData(_strTwo, 1);
 
+                if (_inJieShiUi == null)
+                {
+                    yield break;
+                }
                 _inJieShiUi.transform.Find("解释Ui").Find("解释面板").Find("解释内容").Find("content").GetComponent<Text>().text = _strTwo;
                 _inJieShiUi.transform.Find("解释Ui").Find("解释面板").Find("拼音").GetComponent<Text>().text = _pingyinString;
             }
@@ -369,6 +374,7 @@ namespace Main.Script.AR
             _inJieShuiCloseUi = _inJieShiUi.transform.Find("关闭Ui").GetComponent<Button>();
 
             _inJieShiUi.SetActive(true);
+            _soundDisabled = false;
             _shiBieKuang.SetActive(false);
             _inxuianZiUi.SetActive(false);
             _tiShiKuang.gameObject.SetActive(false);
@@ -463,6 +469,10 @@ namespace Main.Script.AR
 
                     }
 
+                    if (_inJieShiUi == null)
+                    {
+                        yield break;
+                    }
                     //组词的第一个词
                     Text _ciText = _inJieShiUi.transform.Find("组词Ui").Find("词意").GetComponent<Text>();
                     UICircularScrollView _zuciScrollView = _inJieShiUi.transform.Find("组词Ui").Find("选词面板").Find("ScrollView")
@@ -712,6 +722,12 @@ namespace Main.Script.AR
                 // of 200 means a clip is ready, and id tells which request it answers.
                 _handerCode = _jo.Get<int>("code");
                 _handerId = _jo.Get<int>("id");
+                // Speech that comes after the panel is closed is dropped, not played.
+                if (_handerCode == 200 && _soundDisabled)
+                {
+                    _jo.Set("code", 500);
+                    _handerCode = 500;
+                }
 
                 if (_handerCode == 200 && _handerId == 1)
                 {
