@@ -164,7 +164,7 @@ public static class Scenes
         center.Cube = Obj("Cube");
         center.InstanceObj = Obj("InstanceObj");
         center.InstanceObj.transform.position = new Vector3(0, 0, 2);
-        center._indicator = Obj("指示器", null, false);
+        center._indicator = Obj("指示器");
         center.followObj = Obj("followObj");
     }
 }

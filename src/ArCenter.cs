@@ -37,6 +37,9 @@ public class ArCenter : MonoBehaviour
         Quaternion lookRotation = Quaternion.identity;
         lookRotation.SetLookRotation(Camera.main.transform.forward,Camera.main.transform.up);
         Cube.transform.rotation = lookRotation;
+
+        UpdatePlacePose();
+        UpdatePlaceIndicator();
     }
 
     void ClickCube()
