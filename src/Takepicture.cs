@@ -42,6 +42,7 @@ public class Takepicture : MonoBehaviour
             texture.Apply();
             TakeButton.gameObject.SetActive(true);
             byte[] bytes = texture.EncodeToJPG();
+            Destroy(texture);
             Task task = new Task(() =>
             {
                 Debug.Log(Takepicture.PostJsonData(TrRunUrl, bytes, "1.png"));
@@ -65,9 +66,9 @@ public class Takepicture : MonoBehaviour
         Debug.Log(DateTime.Now);
         try
         {
-            HttpClient hc = new HttpClient(); //实例HttpClient 
+            using HttpClient hc = new HttpClient(); //实例HttpClient 
             //创建HttpContent 以form形式发送信息
-            MultipartFormDataContent mfc = new MultipartFormDataContent();
+            using MultipartFormDataContent mfc = new MultipartFormDataContent();
             string boundary = string.Format("--{0}", DateTime.Now.Ticks.ToString("x"));
             mfc.Headers.Add("ContentType", "multipart/form-data ");
             var content = "file";
@@ -75,7 +76,7 @@ public class Takepicture : MonoBehaviour
             mfc.Add(new ByteArrayContent(filebBytes), content, filename);
 
             //发送请求
-            HttpResponseMessage hrm =hc.PostAsync(url, mfc).Result;
+            using HttpResponseMessage hrm =hc.PostAsync(url, mfc).Result;
             
             string message = hrm.Content.ReadAsStringAsync().Result;
             
