@@ -217,6 +217,11 @@ public class JobsTests
         Assert.Contains("Content/3/选中", tapped);
         Assert.DoesNotContain("Content/1/选中", tapped);
         Assert.Contains("[speech] 大小，大小的意思是，大的和小的；指尺寸", tapped);
+
+        // A word whose panel is closed before it is spoken stays silent.
+        var closed = Run("click 3dUi(Clone)/组词Ui/选词面板/ScrollView/Content/2", "click 3dUi(Clone)/关闭Ui", "wait 3", "show 平面Ui");
+        Assert.DoesNotContain("[audio]", closed);
+        Assert.DoesNotContain("语音Ui", closed);
     }
 
     [Fact]
@@ -245,6 +250,10 @@ public class JobsTests
     public void CubeFacesTheCameraAndDoubleTapCopiesIt()
     {
         Run("scene 识物场景");
+        // No surface is found here: the indicator hides and the placed object shows.
+        var shown = Run("show");
+        Assert.DoesNotContain("指示器", shown);
+        Assert.Contains("InstanceObj", shown);
         Assert.Equal(Engine.Find("ARCamera").transform.forward.ToString(), Engine.Find("Cube").transform.forward.ToString());
         Run("tap 1");
         Assert.Null(Engine.Find("Cube(Clone)"));
