@@ -230,6 +230,10 @@ namespace Main.Script.AR
                 Debug.Log(_strTwo);
                 // "~" in the definition text is replaced by the looked-up word itself.
                 _strTwo = _strTwo.Replace("~", word);
+                if (_inJieShiUi == null)
+                {
+                    yield break;
+                }
                 // The old explanation clip is cleared before the new speech request. This way the
                 // "解释" button cannot replay the previous character's audio while the new clip is
                 // pending.
@@ -237,10 +241,6 @@ namespace Main.Script.AR
                 //语音部分
                 GETAudioData(_strTwo, 1);
 
-                if (_inJieShiUi == null)
-                {
-                    yield break;
-                }
                 _inJieShiUi.transform.Find("解释Ui").Find("解释面板").Find("解释内容").Find("content").GetComponent<Text>().text = _strTwo;
                 _inJieShiUi.transform.Find("解释Ui").Find("解释面板").Find("拼音").GetComponent<Text>().text = _pingyinString;
             }
