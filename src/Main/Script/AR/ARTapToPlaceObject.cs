@@ -22,10 +22,10 @@ namespace Main.Script.AR
         //平面UI
         public GameObject _PingMuUi;
         //悬字Ui
-        private GameObject _xuianZiUi;
-        private GameObject _inxuianZiUi;
+        private GameObject _xuanZiUi;
+        private GameObject _inXuanZiUi;
         //识别按钮
-        private Button _shibieButtton;
+        private Button _shiBieButton;
         //笔画动画
         private VideoPlayer _playMp4;
         //语音翻译
@@ -49,11 +49,11 @@ namespace Main.Script.AR
         private GameObject _jieShiui;
         private int _handerId;
 
-        float i;
+        float _snapTimer;
         private ARCameraManager _arCameraManager;
         private GameObject _inJieShiUi;
         private Transform _notFound;
-        private bool _showbool;
+        private bool _showNotFound;
 
         private static Ocr _client;
         //安卓交互
@@ -65,7 +65,7 @@ namespace Main.Script.AR
         private Button _backText;
         private Button _exit;
         /*退出解释*/
-        private Button _inJieShuiCloseUi;
+        private Button _inJieShiCloseUi;
         /*控制*/
         private bool _soundDisabled;
 
@@ -85,7 +85,7 @@ namespace Main.Script.AR
             _jo = new AndroidJavaObject("com.example.myandroidsdk.MainActivity");
             // Timeout is in milliseconds, i.e. 60 seconds per recognition call.
             _client = new Ocr(APIKey, SecretKey) { Timeout = 60000 };
-            _xuianZiUi = _PingMuUi.transform.Find("选字Ui").gameObject;
+            _xuanZiUi = _PingMuUi.transform.Find("选字Ui").gameObject;
             _tiShiKuang = _PingMuUi.transform.Find("提示框").gameObject.GetComponent<Text>();
             
             //语音
@@ -96,16 +96,16 @@ namespace Main.Script.AR
             _Source = _PingMuUi.transform.Find("语音Ui").Find("声源").GetComponent<AudioSource>();
             _arCameraManager = FindObjectOfType<ARCameraManager>();
             _jieShiui = _arCameraManager.transform.Find("3dUi").gameObject;
-            _shiBieKuang = _arCameraManager.transform.Find("Canvas").Find("截图").gameObject;;
+            _shiBieKuang = _arCameraManager.transform.Find("Canvas").Find("截图").gameObject;
 
 
-            _shibieButtton = _PingMuUi.transform.Find("识别按钮").GetComponent<Button>();
+            _shiBieButton = _PingMuUi.transform.Find("识别按钮").GetComponent<Button>();
             _exit = _PingMuUi.transform.Find("退出").GetComponent<Button>();
             _exit.onClick.AddListener((() =>
             {
                 SceneManager.LoadScene("App场景");
             }));
-            _shibieButtton.onClick.AddListener(() =>
+            _shiBieButton.onClick.AddListener(() =>
             {
                 StartCoroutine(ScreenShot());
             });
@@ -134,11 +134,11 @@ namespace Main.Script.AR
                     // shown again in this same click.
                     DestroyImmediate(_inJieShiUi);
                 }
-                if (_inxuianZiUi != null)
+                if (_inXuanZiUi != null)
                 {
-                    DestroyImmediate(_inxuianZiUi);
+                    DestroyImmediate(_inXuanZiUi);
                 }
-                _shibieButtton.gameObject.SetActive(true);
+                _shiBieButton.gameObject.SetActive(true);
                 _shiBieKuang.gameObject.SetActive(true);
                 _tiShiKuang.gameObject.SetActive(false);
             }));
@@ -152,13 +152,13 @@ namespace Main.Script.AR
             //悬字面板
             AddTextBox();
             PostCheck();
-            if (_showbool)
+            if (_showNotFound)
             {
                 _jo.Call("showToast", "未识别到结果");
                 _tiShiKuang.gameObject.SetActive(false);
-                _shibieButtton.gameObject.SetActive(true);
+                _shiBieButton.gameObject.SetActive(true);
                 _shiBieKuang.gameObject.SetActive(true);
-                _showbool = false;
+                _showNotFound = false;
             }
         }
         
@@ -166,16 +166,16 @@ namespace Main.Script.AR
         {
             // Every 3 seconds the open explanation panel is snapped back to the pose of the 3dUi
             // anchor under the AR camera.
-            if (i >= 3)
+            if (_snapTimer >= 3)
             {
                 if (_inJieShiUi !=null)
                 {
                     _inJieShiUi.transform.position = _jieShiui.transform.position;
                     _inJieShiUi.transform.rotation = _jieShiui.transform.rotation;
                 }
-                i = 0;
+                _snapTimer = 0;
             }
-            i += Time.deltaTime;
+            _snapTimer += Time.deltaTime;
         }
 
         
@@ -310,20 +310,20 @@ namespace Main.Script.AR
             }
             //平面转身悬字Ui
 
-            _inxuianZiUi = Instantiate(_xuianZiUi, _PingMuUi.transform,true);
-            _inxuianZiUi.transform.position = _xuianZiUi.transform.position;
-            _inxuianZiUi.gameObject.SetActive(true);
+            _inXuanZiUi = Instantiate(_xuanZiUi, _PingMuUi.transform,true);
+            _inXuanZiUi.transform.position = _xuanZiUi.transform.position;
+            _inXuanZiUi.gameObject.SetActive(true);
             _tiShiKuang.gameObject.SetActive(false);
             //按钮初始化
-            _inxuianZiUi.transform.Find("关闭").GetComponent<Button>().onClick.AddListener(() => {
-                DestroyImmediate(_inxuianZiUi);
-                _shibieButtton.gameObject.SetActive(true);
+            _inXuanZiUi.transform.Find("关闭").GetComponent<Button>().onClick.AddListener(() => {
+                DestroyImmediate(_inXuanZiUi);
+                _shiBieButton.gameObject.SetActive(true);
                 _shiBieKuang.gameObject.SetActive(true);
                 _tiShiKuang.gameObject.SetActive(false);
             });
 
             //数组初始化
-            UICircularScrollView uiCircularView = _inxuianZiUi.transform.Find("ScrollView")
+            UICircularScrollView uiCircularView = _inXuanZiUi.transform.Find("ScrollView")
                 .GetComponent<UICircularScrollView>();
             uiCircularView.Init((cell, index) =>
             {
@@ -371,14 +371,14 @@ namespace Main.Script.AR
             _quaternion.SetLookRotation(Camera.main.transform.forward, Camera.main.transform.up);
             _inJieShiUi = Instantiate(_jieShiui, _jieShiui.transform.position, _quaternion);
 
-            _inJieShuiCloseUi = _inJieShiUi.transform.Find("关闭Ui").GetComponent<Button>();
+            _inJieShiCloseUi = _inJieShiUi.transform.Find("关闭Ui").GetComponent<Button>();
 
             _inJieShiUi.SetActive(true);
             _soundDisabled = false;
             _shiBieKuang.SetActive(false);
-            _inxuianZiUi.SetActive(false);
+            _inXuanZiUi.SetActive(false);
             _tiShiKuang.gameObject.SetActive(false);
-            _inJieShuiCloseUi.onClick.AddListener(() =>
+            _inJieShiCloseUi.onClick.AddListener(() =>
             {
                 //声音消失禁止
                 _soundDisabled = true;
@@ -390,7 +390,7 @@ namespace Main.Script.AR
                 _inJieShiUi = null;
                 _Source.Stop();
                 _soureUi.SetActive(false);
-                _inxuianZiUi.SetActive(true);
+                _inXuanZiUi.SetActive(true);
             });
             //解释按钮
             _inJieShiUi.transform.Find("按钮Ui").transform.Find("解释").GetComponent<Button>().onClick.AddListener(() =>
@@ -538,7 +538,7 @@ namespace Main.Script.AR
         {
             _sendTextCount++;
             //判重复轰
-            _shibieButtton.gameObject.SetActive(false);
+            _shiBieButton.gameObject.SetActive(false);
             _shiBieKuang.gameObject.SetActive(false);
 
             Vector3[] corners = new Vector3[4];
@@ -571,19 +571,19 @@ namespace Main.Script.AR
         /// <summary>
         /// 百度文字识别
         /// </summary>
-        /// <param name="texture2D"></param>
-        private void UpPicture(byte[] texture2D)
+        /// <param name="imageBytes"></param>
+        private void UpPicture(byte[] imageBytes)
         {
-            JObject _jo = null;
+            JObject _jObject = null;
             try
             {
                 Debug.Log("上传中");
                 Dictionary<string, object> options = new Dictionary<string, object>() { { "recognize_granularity", "small" } };
                 // This runs on a worker Task, not the Unity main thread. It only sets fields
-                // (_resultSize, _textDataObjs, _showbool) that Update reads on the next frames to
+                // (_resultSize, _textDataObjs, _showNotFound) that Update reads on the next frames to
                 // build the UI.
-                _jo = _client.General(texture2D, options);
-                Debug.Log(_jo);
+                _jObject = _client.General(imageBytes, options);
+                Debug.Log(_jObject);
                 // Each tap increments _sendTextCount. Only the reply that brings it back to 0, the
                 // last outstanding one, is applied; earlier replies are dropped.
                 _sendTextCount--;
@@ -592,7 +592,7 @@ namespace Main.Script.AR
                     return;
                 }
                  _textDataObjs.Clear();
-                foreach (var _jToken in _jo["words_result"])
+                foreach (var _jToken in _jObject["words_result"])
                 {
                     foreach (var _token in _jToken["chars"])
                     {
@@ -602,7 +602,7 @@ namespace Main.Script.AR
                         
                         };
                         // Only tokens whose first character falls in U+4E00–U+9FA5 are kept.
-                        if (IsExists(gameDataObj.Words))
+                        if (IsChinese(gameDataObj.Words))
                         {
                             _textDataObjs.Add(gameDataObj);
                         }
@@ -613,31 +613,31 @@ namespace Main.Script.AR
                 } 
                 // A non-zero _resultSize is the signal that makes AddTextBox build the character
                 // panel in Update, so it is set once the list is filled.
-                _resultSize = int.Parse(_jo["words_result_num"].ToString());
+                _resultSize = int.Parse(_jObject["words_result_num"].ToString());
                 if (_resultSize == 0)
                 {
-                    // The toast and the button reset are done by Update when it sees _showbool,
+                    // The toast and the button reset are done by Update when it sees _showNotFound,
                     // since this method is not on the main thread.
-                    _showbool = true;
+                    _showNotFound = true;
                 }
                 //自动恢复
                 if (_textDataObjs.Count==0)
                 {
                     _resultSize = 0;
-                    _showbool = true;
+                    _showNotFound = true;
                 }
             }
             catch (Exception e)
             {
                 Debug.Log(e);
                 // A failed call is answered too: the counter goes down (once) and the scan controls come back.
-                if (_jo == null)
+                if (_jObject == null)
                 {
                     _sendTextCount--;
                 }
                 if (_sendTextCount == 0)
                 {
-                    _showbool = true;
+                    _showNotFound = true;
                 }
                 throw;
             }
@@ -649,7 +649,7 @@ namespace Main.Script.AR
             // Splits the text into chunks of at most len characters, with the last chunk holding
             // the rest. For example, 120 characters with len 50 give 3 chunks of 50, 50 and 20. An
             // empty string gives an empty array.
-            string[] words = new string[int.Parse(Math.Ceiling((double)strs.Length / len).ToString())];
+            string[] words = new string[(int)Math.Ceiling((double)strs.Length / len)];
             for (int i = 0; i < words.Length; i++)
             {
                 // len is clamped to what is left, so the last Substring never runs past the end.
@@ -661,7 +661,7 @@ namespace Main.Script.AR
             return words;
         }
         //判断是否是汉字
-        private static bool IsExists(string str)
+        private static bool IsChinese(string str)
         {
             // Matches when the first character is in the range U+4E00 to U+9FA5; the remaining
             // characters are not checked.
@@ -733,7 +733,7 @@ namespace Main.Script.AR
                 {
 
                     _soureUi.gameObject.SetActive(true);
-                    _inJieShuiCloseUi.gameObject.SetActive(true);
+                    _inJieShiCloseUi.gameObject.SetActive(true);
 
 
                     // An id 1 clip is the character explanation. It is kept in _jieShiClip so the
