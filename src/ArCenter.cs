@@ -82,9 +82,9 @@ public class ArCenter : MonoBehaviour
         if (placeIsValid)
         {
             placePose = hits[0].pose;
-            var cameraFroward = Camera.current.transform.forward;
+            var cameraForward = Camera.current.transform.forward;
 
-            var cameraBearing = new Vector3(cameraFroward.x, 0, cameraFroward.z).normalized;
+            var cameraBearing = new Vector3(cameraForward.x, 0, cameraForward.z).normalized;
 
             placePose.rotation = Quaternion.LookRotation(cameraBearing);
         }

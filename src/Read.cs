@@ -9,14 +9,14 @@ public class Read : MonoBehaviour
     public GameObject Text2; //用户协议
     void Start()
     {
-        Button prd = Text.GetComponent<Button>();
-        Button uph = Text2.GetComponent<Button>();
-        prd.onClick.AddListener((() =>
+        Button privacyButton = Text.GetComponent<Button>();
+        Button agreementButton = Text2.GetComponent<Button>();
+        privacyButton.onClick.AddListener((() =>
         {
             PlayerPrefs.SetInt("c",0);
             SceneManager.LoadScene("协议场景");
         }));
-        uph.onClick.AddListener((() =>
+        agreementButton.onClick.AddListener((() =>
         {
             PlayerPrefs.SetInt("c",1);
             SceneManager.LoadScene("协议场景");
