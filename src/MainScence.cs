@@ -263,8 +263,7 @@ public class MainScence : MonoBehaviour,SMSSDKHandler
         Debug.Log("Error :" + resp);
 
         result = resp.ToString();
-        string strs = result;
-        JObject jObject = JObject.Parse(strs);
+        JObject jObject = JObject.Parse(result);
         showToast(jObject["detail"].ToString());
 
         Debug.Log("onError:\n" + result);

@@ -56,9 +56,9 @@ public class Takepicture : MonoBehaviour
     /// </summary>
     /// <returns></returns>
     /// <param name="url">统一资源定位器 目的地址</param>
-    /// <param name="filebBytes">图片字节</param>
+    /// <param name="fileBytes">图片字节</param>
     /// <param name="filename">上传的文件名</param>
-    public static string PostJsonData(string url, byte[] filebBytes, string filename)
+    public static string PostJsonData(string url, byte[] fileBytes, string filename)
     {
         String file = "";
         
@@ -69,11 +69,9 @@ public class Takepicture : MonoBehaviour
             using HttpClient hc = new HttpClient(); //实例HttpClient 
             //创建HttpContent 以form形式发送信息
             using MultipartFormDataContent mfc = new MultipartFormDataContent();
-            string boundary = string.Format("--{0}", DateTime.Now.Ticks.ToString("x"));
             mfc.Headers.Add("ContentType", "multipart/form-data ");
-            var content = "file";
             //添加图片流
-            mfc.Add(new ByteArrayContent(filebBytes), content, filename);
+            mfc.Add(new ByteArrayContent(fileBytes), "file", filename);
 
             //发送请求
             using HttpResponseMessage hrm =hc.PostAsync(url, mfc).Result;

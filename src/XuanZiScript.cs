@@ -2,17 +2,14 @@ using UnityEngine;
 using UnityEngine.UI;
 public class XuanZiScript : MonoBehaviour
 {
-    private XuanZiScript obj; //由克隆转换base得来
-
     private Scrollbar _scrollbar; //滚动条
 
     Button _leftButton, _rightButton; //左右箭头
     void Start()
     {
-        obj = GetComponent<XuanZiScript>();
-        _leftButton = obj.transform.Find("左箭头").GetComponent<Button>();
-        _rightButton = obj.transform.Find("右箭头").GetComponent<Button>();
-        _scrollbar = obj.transform.Find("滚动条").GetComponent<Scrollbar>();
+        _leftButton = transform.Find("左箭头").GetComponent<Button>();
+        _rightButton = transform.Find("右箭头").GetComponent<Button>();
+        _scrollbar = transform.Find("滚动条").GetComponent<Scrollbar>();
         _leftButton.onClick.AddListener(LeftPos);
         _rightButton.onClick.AddListener(RightPos);
         
@@ -20,7 +17,7 @@ public class XuanZiScript : MonoBehaviour
 
     public void Click()
     {
-        Debug.Log(obj.transform.Find("Text1").GetComponent<Text>().text);
+        Debug.Log(transform.Find("Text1").GetComponent<Text>().text);
     }
 
     /// 左移动滚动条
