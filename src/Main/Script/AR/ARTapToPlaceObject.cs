@@ -614,15 +614,11 @@ namespace Main.Script.AR
                 // A non-zero _resultSize is the signal that makes AddTextBox build the character
                 // panel in Update, so it is set once the list is filled.
                 _resultSize = int.Parse(_jObject["words_result_num"].ToString());
-                if (_resultSize == 0)
-                {
-                    // The toast and the button reset are done by Update when it sees _showNotFound,
-                    // since this method is not on the main thread.
-                    _showNotFound = true;
-                }
                 //自动恢复
                 if (_textDataObjs.Count==0)
                 {
+                    // The toast and the button reset are done by Update when it sees _showNotFound,
+                    // since this method is not on the main thread.
                     _resultSize = 0;
                     _showNotFound = true;
                 }
